@@ -1,13 +1,52 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.IO;
 using System.Linq;
 using System.Reflection;
+using NPOI.HSSF.UserModel;
+using NPOI.SS.UserModel;
 
 namespace NetworkSettings
 {
     public class ExcelOut<T> where T : new()
     {
+        /// <summary>
+        /// 导出Excel：首行为Field的列名，之后每项一行，单元格为Field的键所指属性的值（null为空单元格）
+        /// </summary>
+        /// <param name="list">数据</param>
+        /// <param name="Field">属性名称 -> 列名</param>
+        /// <param name="filePath">文件路径（.xls）</param>
+        public void ExportToExcel(List<T> list, Dictionary<string, string> Field, string filePath)
+        {
+            HSSFWorkbook workbook = new HSSFWorkbook();
+            ISheet sheet = workbook.CreateSheet("Sheet1");
+            IRow header = sheet.CreateRow(0);
+            int col = 0;
+            foreach (string name in Field.Values)
+            {
+                header.CreateCell(col++).SetCellValue(name);
+            }
+            for (int i = 0; i < list.Count; i++)
+            {
+                IRow row = sheet.CreateRow(i + 1);
+                col = 0;
+                foreach (string key in Field.Keys)
+                {
+                    ICell cell = row.CreateCell(col++);
+                    object value = typeof(T).GetProperty(key).GetValue(list[i], null);
+                    if (value != null)
+                    {
+                        cell.SetCellValue(value.ToString());
+                    }
+                }
+            }
+            using (FileStream fs = new FileStream(filePath, FileMode.Create, FileAccess.Write))
+            {
+                workbook.Write(fs);
+            }
+        }
+
         /// <summary>
         /// Builds one T per row, copying only columns whose names match property names exactly;
         /// DBNull values leave the property at its default.

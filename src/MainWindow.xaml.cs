@@ -1569,6 +1569,15 @@ namespace NetworkSettings
             Field.Add("Ip", "IP地址");
             Field.Add("Name", "设备名称");
             Field.Add("Banben", "版本号");
+
+            Microsoft.Win32.SaveFileDialog saveFileDialog = new Microsoft.Win32.SaveFileDialog();
+            saveFileDialog.FileName = "设备列表";//设置文件名
+            saveFileDialog.Filter = "Excel文件|*.xls";//设置文件格式
+            if (saveFileDialog.ShowDialog() == true)
+            {
+                new ExcelOut<ConnectionList>().ExportToExcel(Conlist, Field, saveFileDialog.FileName);
+                MessageBox.Show("导出成功！");
+            }
         }
     }
 }
