@@ -555,8 +555,7 @@ namespace NetworkSettings
 
         private void GetReceData(string data, APPConnectList frd)
         {
-
-
+            APPSendData(frd, da.WriteData(data));//保存收到的数据，并回复保存结果
         }
 
         #endregion
