@@ -27,14 +27,15 @@ namespace NetworkSettings
             {
                 header.CreateCell(col++).SetCellValue(name);
             }
+            List<PropertyInfo> propertys = Field.Keys.Select(key => typeof(T).GetProperty(key)).ToList();
             for (int i = 0; i < list.Count; i++)
             {
                 IRow row = sheet.CreateRow(i + 1);
                 col = 0;
-                foreach (string key in Field.Keys)
+                foreach (PropertyInfo p in propertys)
                 {
                     ICell cell = row.CreateCell(col++);
-                    object value = typeof(T).GetProperty(key).GetValue(list[i], null);
+                    object value = p.GetValue(list[i], null);
                     if (value != null)
                     {
                         cell.SetCellValue(value.ToString());
