@@ -1544,6 +1544,8 @@ namespace NetworkSettings
                 return;
 
 
+            try
+            {
             // Every two characters become one byte, and an odd trailing character is ignored.
             byte[] Data = new byte[str.Length / 2];
             for (int i = 0; i < str.Length / 2; i++)
@@ -1553,6 +1555,10 @@ namespace NetworkSettings
 
             }
             WriteAllData(Data);
+            }catch
+            {
+                MessageBox.Show("读取配置失败，请检查文件内容是否正确！");
+            }
         }
 
         private void Button_Click_5(object sender, RoutedEventArgs e)
