@@ -27,10 +27,13 @@ namespace NetworkSettings
             try
             {
                 socket.Shutdown(SocketShutdown.Both);
-                socket.Close();		
+            }
+            catch (SocketException)
+            {
             }
             finally
             {
+                socket.Close();
                 socket=null;
                 Rcvbuffer=null;
             }
