@@ -488,7 +488,7 @@ namespace NetworkSettings
             {
                 int count = friend.socket.EndReceive(ar);//接受的有效字节数
                 // A count of 0 means the peer closed the connection. No new receive is started,
-                // and that connection is left alone from then on.
+                // and the client socket is closed.
                 if (count != 0)
                 {
                     string ss = "";
@@ -510,10 +510,11 @@ namespace NetworkSettings
                     AsyncCallback ReceiveCall = new AsyncCallback(APPReceiveCallback);
                     friend.socket.BeginReceive(friend.Rcvbuffer, 0, friend.Rcvbuffer.Length, SocketFlags.None, ReceiveCall, friend);
                 }
+                else friend.Dispose();
             }
             catch (Exception ee)
             {
-              
+                friend.Dispose();
                 
             }
         }
