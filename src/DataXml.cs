@@ -23,7 +23,7 @@ namespace NetworkSettings
             doc.Load(AppDomain.CurrentDomain.BaseDirectory + "/configuration.xml");
             XmlElement root = doc.DocumentElement;
             
-            string xp = string.Format("/AllData/data");
+            string xp = "/AllData/data";
             XmlElement e = (XmlElement)root.SelectSingleNode(xp);
             tt = e.GetElementsByTagName("hex").Item(0).InnerText;
             return tt;
@@ -42,7 +42,7 @@ namespace NetworkSettings
                 doc.XmlResolver = null;
                 doc.Load(AppDomain.CurrentDomain.BaseDirectory + "/configuration.xml");
                 XmlElement root = doc.DocumentElement;
-                string xp = string.Format("/AllData/data");
+                string xp = "/AllData/data";
                 XmlElement e = (XmlElement)root.SelectSingleNode(xp);
                 e.GetElementsByTagName("hex").Item(0).InnerText = tt;
                 doc.Save(AppDomain.CurrentDomain.BaseDirectory + "/configuration.xml");

@@ -649,7 +649,7 @@ namespace NetworkSettings
                     Byte[] receiveBytes = new Byte[1024];
                 
                     IPEndPoint iep = new IPEndPoint(IPAddress.Any, 8899);
-                    EndPoint end = (System.Net.EndPoint)iep;
+                    EndPoint end = iep;
 
                     int recv = soc.ReceiveFrom(receiveBytes,ref end);
                     if (recv > 0)
@@ -1533,7 +1533,7 @@ namespace NetworkSettings
             openFileDialog.RestoreDirectory = true;//在关闭对话框之前是否恢复当前目录
             if (openFileDialog.ShowDialog() == true)
             {
-                string localFilePath = openFileDialog.FileName.ToString(); //获取文件路径
+                string localFilePath = openFileDialog.FileName; //获取文件路径
                 using (System.IO.StreamReader sr = new System.IO.StreamReader(localFilePath, Encoding.Default))
                 {
                     // Only the first line is read. It must hold an even number of hex digits and
