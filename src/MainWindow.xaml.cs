@@ -571,8 +571,7 @@ namespace NetworkSettings
             int NumY = 0;
             for (int i = 0; i < bs.Length; i++)
             {
-                uint Num = Convert.ToUInt32(bs[i], 16);
-                NumY += int.Parse(Num.ToString());
+                NumY += Convert.ToInt32(bs[i], 16);
             }
             string LiuNumString = Convert.ToString(NumY, 16);
             return LiuNumString.Substring(LiuNumString.Length - 2).ToUpper();
@@ -608,8 +607,7 @@ namespace NetworkSettings
             int NumY = 0;
             for (int i = 0; i < data.Length; i++)
             {
-                uint Num = data[i];
-                NumY += int.Parse(Num.ToString());
+                NumY += data[i];
             }
 
             string LiuNumString = Convert.ToString(NumY, 16);
